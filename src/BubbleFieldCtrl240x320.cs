@@ -269,7 +269,7 @@ namespace ZalraTia
             Size newScreenSize = new Size(Screen.PrimaryScreen.Bounds.Width, Screen.PrimaryScreen.Bounds.Height);
             screenRenderInfo = new ScreenRenderInfo(newScreenSize.Width, newScreenSize.Height);
 
-            barBitmap = new Bitmap(newScreenSize.Width, 23, PixelFormat.Format16bppRgb565);
+            barBitmap = new Bitmap(newScreenSize.Width, 23, PixelFormat.Format32bppRgb);
 
             ai.Start();
         }
@@ -590,7 +590,7 @@ namespace ZalraTia
 
             screenRenderInfo = new ScreenRenderInfo(this.Size.Width, this.Size.Height);
 
-            barBitmap = new Bitmap(this.Size.Width, 23, PixelFormat.Format16bppRgb565);
+            barBitmap = new Bitmap(this.Size.Width, 23, PixelFormat.Format32bppRgb);
 
             rows = ((this.Size.Height - 23 - 26) / 26);
             columns = (this.Size.Width / 32);
@@ -627,8 +627,8 @@ namespace ZalraTia
             DrawImage("bg2.png", 0, 0, new Size(Bounds.Width, Bounds.Height));
             Graphics gr;
             gr = Graphics.FromImage(barBitmap);
-            IntPtr hdc = gr.GetHdc();
             gr.DrawImage(screenRenderInfo.ScrBuffer, 0, 0);
+            IntPtr hdc = gr.GetHdc();
             ImageClass.DrawImage("bar.png", hdc, 0, 0, new Size(240, 23));
 			
             gr.ReleaseHdc(hdc);
@@ -673,7 +673,7 @@ namespace ZalraTia
 
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
-                sf.FormatFlags = StringFormatFlags.None;
+                sf.FormatFlags = 0;
                 rt = new Rectangle(Bounds.X, Bounds.Y + (50) + (50), Bounds.Width, 30);
                 rt.Inflate(-15, 0);
                 DarwText(s2, linkFont_s, Color.Gold, rt, sf);
@@ -685,7 +685,7 @@ namespace ZalraTia
 
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
-                sf.FormatFlags = StringFormatFlags.None;
+                sf.FormatFlags = 0;
                 rt = new Rectangle(Bounds.X, Bounds.Y + (50) + (50) + 30 + 20, Bounds.Width, 30);
                 rt.Inflate(-15, 0);
                 DarwText(s4, link1Font_s, Color.Gold, rt, sf);
@@ -693,7 +693,7 @@ namespace ZalraTia
                 rt = new Rectangle(Bounds.X, Bounds.Y + 250, Bounds.Width, 40);
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
-                sf.FormatFlags = StringFormatFlags.None;
+                sf.FormatFlags = 0;
                 DarwText("Thanks for playing", font_t12r, Color.White, rt, sf);
 
             }
@@ -717,7 +717,7 @@ namespace ZalraTia
 
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
-                sf.FormatFlags = StringFormatFlags.None;
+                sf.FormatFlags = 0;
                 rt = new Rectangle(Bounds.X, Bounds.Y + (50) + (90), Bounds.Width, 20);
                 rt.Inflate(-15, 0);
                 DarwText(s2, linkFont_s, Color.Gold, rt, sf);
@@ -729,7 +729,7 @@ namespace ZalraTia
 
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
-                sf.FormatFlags = StringFormatFlags.None;
+                sf.FormatFlags = 0;
                 rt = new Rectangle(Bounds.X, Bounds.Y + (50) + (90) + (40) + (40), Bounds.Width, 30);
                 rt.Inflate(-15, 0);
                 DarwText(s4, link1Font_s, Color.Gold, rt, sf);
@@ -737,7 +737,7 @@ namespace ZalraTia
                 rt = new Rectangle(Bounds.X, Bounds.Y + 350, Bounds.Width, 40);
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
-                sf.FormatFlags = StringFormatFlags.None;
+                sf.FormatFlags = 0;
                 DarwText("Thanks for playing", font_t10r, Color.White, rt, sf);
             }
 

@@ -156,7 +156,7 @@ namespace ZalraTia
 
          // barBitmap is 55 pixels high, the bar height used for every clip and offset in this
          // class.
-         barBitmap = new Bitmap(res.Width, 55, PixelFormat.Format16bppRgb565);
+         barBitmap = new Bitmap(res.Width, 55, PixelFormat.Format32bppRgb);
          ai.Start();
 
       }
@@ -564,7 +564,7 @@ namespace ZalraTia
          if (barBitmap != null)
          { barBitmap.Dispose(); }
          screenRenderInfo = new ScreenRenderInfo(this.Size.Width, this.Size.Height);
-         barBitmap = new Bitmap(this.Size.Width, 55, PixelFormat.Format16bppRgb565);
+         barBitmap = new Bitmap(this.Size.Width, 55, PixelFormat.Format32bppRgb);
          rows = (this.Size.Height - 55 - 50) / (52);
          columns = (this.Size.Width) / (65);
          SetUpBubbles();
@@ -601,8 +601,8 @@ namespace ZalraTia
 
          DrawImage("bg2.png", 0, 0, new Size(this.Bounds.Width, this.Bounds.Height));
          Graphics g = Graphics.FromImage(barBitmap);
-         IntPtr hdc = g.GetHdc();
          g.DrawImage(screenRenderInfo.ScrBuffer, 0, 0);
+         IntPtr hdc = g.GetHdc();
 
          ImageClass.DrawImage("bar.png", hdc, 0, 0, new Size(480, 55));
 
@@ -1173,7 +1173,7 @@ namespace ZalraTia
          lf.FaceName = (name + "/0");
          lf.Height = emSize * 2;
          lf.PitchAndFamily = LogFontPitchAndFamily.Default;
-         Font fnt = Font.FromLogFont(lf);
+         Font fnt = new Font(name, lf.Height, style, GraphicsUnit.Pixel);
 
          return fnt;
       }

@@ -1,0 +1,9 @@
+namespace ZalraTia
+{
+    /// <summary>
+    /// The fields only construct it.
+    /// </summary>
+    public class LED
+    {
+    }
+}
