@@ -1144,7 +1144,7 @@ namespace ZalraTia
 
       /// <summary>
       /// FontStyle.Regular is 0, so Regular | Underline equals Underline and matches that case. A
-      /// combination such as Bold | Italic matches no case and gives a plain font.
+      /// combination such as Bold | Italic matches no case of the switch.
       /// </summary>
       private Font CreateClearTypeFont(string name, int emSize, FontStyle style)
       {
