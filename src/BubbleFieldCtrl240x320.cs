@@ -100,8 +100,8 @@ namespace ZalraTia
         int gameTime = 2;
         int hOffset = 10;
         /// <summary>
-        /// Set once at construction, so the countdown runs from when the control was created, not
-        /// from when Start is called.
+        /// Set at construction and by Reset, so the countdown runs from then, not from when Start
+        /// is called.
         /// </summary>
         DateTime start = DateTime.Now; 
 
@@ -292,6 +292,8 @@ namespace ZalraTia
         /// </summary>
         public void Reset()
         {
+            gameOver = false;
+            start = DateTime.Now;
             T1 = 10000;
             T2 = 4000;
             CurrentVisible = 0;
@@ -322,9 +324,16 @@ namespace ZalraTia
         protected override void Dispose(bool disposing)
         {
             ai.Dispose();
+            timer1.Dispose();
+            timer2.Dispose();
+            player.Dispose();
+            player2.Dispose();
             base.Dispose(disposing);
             screenRenderInfo.Dispose();
             barBitmap.Dispose();
+            foreach (var f in new[] { font_t12r, font_t12b, font_t11r, font_t11b, font_t10r, font_t10b, font_t9r, font_t9b, font_t8r, font_t8b, font_t7r, font_t7b, font_t6r, font_t6b })
+                if (f != null)
+                    f.Dispose();
         }
 
         #endregion [...] Constructor, Dispose, etc.
@@ -348,7 +357,7 @@ namespace ZalraTia
                 // bar.
                 rs.Offset(0, 23);
                 rs.Intersect(this.Bounds);
-                screenRenderInfo.ScrGraphics.Clip = new Region(rs);
+                screenRenderInfo.ScrGraphics.SetClip(rs);
 
 
 
@@ -397,7 +406,7 @@ namespace ZalraTia
 
                 // Restores the clip to the whole control so later drawing is not confined to the
                 // field.
-                screenRenderInfo.ScrGraphics.Clip = new Region(this.Bounds);
+                screenRenderInfo.ScrGraphics.SetClip(this.Bounds);
             }
             catch
             {
@@ -666,7 +675,7 @@ namespace ZalraTia
                 DarwText("Paint Relax Lite 1.1", font_t12r, Color.White, rt2, sf);
 
 
-                sf = new StringFormat { LineAlignment = StringAlignment.Near, Alignment = StringAlignment.Near, FormatFlags = StringFormatFlags.NoWrap };
+                sf = new StringFormat { LineAlignment = StringAlignment.Near, Alignment = StringAlignment.Near, FormatFlags = 0 };
                 var rt = new Rectangle(Bounds.X, Bounds.Y + (50), Bounds.Width, 160);
                 rt.Inflate(-15, 0);
                 DarwText(s1, boldFont1_s, Color.White, rt, sf);
@@ -699,6 +708,8 @@ namespace ZalraTia
             }
             else
             {
+                foreach (var f in new[] { regularFont_s, linkFont_s, boldFont_s, mailFont_s, link1Font_s, boldFont1_s })
+                    f.Dispose();
                 regularFont_s = new Font("tahoma", 6, FontStyle.Regular);
                 linkFont_s = new Font("tahoma", 7, FontStyle.Underline);
                 boldFont_s = new Font("tahoma", 7, FontStyle.Bold);
@@ -710,7 +721,7 @@ namespace ZalraTia
                 DarwText("Paint Relax Lite 1.1", font_t10r, Color.White, rt2, sf);
 
 
-                sf = new StringFormat { LineAlignment = StringAlignment.Near, Alignment = StringAlignment.Near, FormatFlags = StringFormatFlags.NoWrap };
+                sf = new StringFormat { LineAlignment = StringAlignment.Near, Alignment = StringAlignment.Near, FormatFlags = 0 };
                 var rt = new Rectangle(Bounds.X, Bounds.Y + (50), Bounds.Width, 60);
                 rt.Inflate(-15, 0);
                 DarwText(s1, boldFont1_s, Color.White, rt, sf);
@@ -734,12 +745,14 @@ namespace ZalraTia
                 rt.Inflate(-15, 0);
                 DarwText(s4, link1Font_s, Color.Gold, rt, sf);
 
-                rt = new Rectangle(Bounds.X, Bounds.Y + 350, Bounds.Width, 40);
+                rt = new Rectangle(Bounds.X, Bounds.Y + 250, Bounds.Width, 40);
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
                 sf.FormatFlags = 0;
                 DarwText("Thanks for playing", font_t10r, Color.White, rt, sf);
             }
+            foreach (var f in new[] { regularFont_s, linkFont_s, boldFont_s, mailFont_s, link1Font_s, boldFont1_s })
+                f.Dispose();
 
         }
         /// <summary>
@@ -755,7 +768,7 @@ namespace ZalraTia
             TimeSpan dt = (start.AddMinutes(gameTime) - DateTime.Now);
             var res = Options.Instance.ScreenResolution;
             rs = new Rectangle(0, 0, Bounds.Width, 23);
-            screenRenderInfo.ScrGraphics.Clip = new Region(rs);
+            screenRenderInfo.ScrGraphics.SetClip(rs);
             screenRenderInfo.ScrGraphics.DrawImage(barBitmap, 0, 0);
             DarwText("Hits:", font_t8r, Color.Wheat, 5, 4);
             // D7 pads the count to seven digits, so 42 shows as 0000042.
@@ -767,7 +780,7 @@ namespace ZalraTia
                 DarwText(String.Format("{0:D2}:{1:D2}:{2:D2}", dt.Hours, dt.Minutes, dt.Seconds), font_t8r, Color.White, 195, 4);
             else
                 DarwText("00:00:00", font_t8r, Color.White, 195, 4);
-            screenRenderInfo.ScrGraphics.Clip = new Region(Bounds);
+            screenRenderInfo.ScrGraphics.SetClip(Bounds);
 
             sw.Stop();
             sw.Reset();
@@ -866,7 +879,8 @@ namespace ZalraTia
                 {
                     SizeF sizel = screenRenderInfo.ScrGraphics.MeasureString(str, font);
                     var rct = new Rectangle(x, y, (int)sizel.Width, (int)sizel.Height);
-                    screenRenderInfo.ScrGraphics.DrawString(str, font, new SolidBrush(clr), rct.X, rct.Y);
+                    using (var brush = new SolidBrush(clr))
+                        screenRenderInfo.ScrGraphics.DrawString(str, font, brush, rct.X, rct.Y);
                 }
             }
             catch
@@ -879,7 +893,8 @@ namespace ZalraTia
             {
                 if (!String.IsNullOrEmpty(str))
                 {
-                    screenRenderInfo.ScrGraphics.DrawString(str, font, new SolidBrush(clr), r, sf);
+                    using (var brush = new SolidBrush(clr))
+                        screenRenderInfo.ScrGraphics.DrawString(str, font, brush, r, sf);
                 }
             }
             catch
@@ -894,7 +909,8 @@ namespace ZalraTia
             {
                 if (!String.IsNullOrEmpty(str))
                 {
-                    screenRenderInfo.ScrGraphics.DrawString(str, font, new SolidBrush(clr), x, y, sf);
+                    using (var brush = new SolidBrush(clr))
+                        screenRenderInfo.ScrGraphics.DrawString(str, font, brush, x, y, sf);
                 }
             }
             catch
@@ -988,7 +1004,7 @@ namespace ZalraTia
 
             lf.Quality = LogFontQuality.ClearType;
 
-            lf.FaceName = name + "/0";
+            lf.FaceName = name + "\0";
             lf.Height = emSize * 2;
             lf.PitchAndFamily = LogFontPitchAndFamily.Default;
 

@@ -288,6 +288,8 @@ namespace ZalraTia
       /// </summary>
       public void Reset()
       {
+         gameOver = false;
+         start = DateTime.Now;
          T1 = 10000;
          T2 = 4000;
          CurrentVisible = 0;
@@ -322,9 +324,16 @@ namespace ZalraTia
       protected override void Dispose(bool disposing)
       {
          ai.Dispose();
+         timer1.Dispose();
+         timer2.Dispose();
+         player.Dispose();
+         player2.Dispose();
          base.Dispose(disposing);
          screenRenderInfo.Dispose();
          barBitmap.Dispose();
+         foreach (Font f in new[] { font_t12r, font_t12b, font_t11r, font_t11b, font_t10r, font_t10b, font_t9r, font_t9b, font_t8r, font_t8b, font_t7r, font_t7b, font_t6r, font_t6b })
+            if (f != null)
+               f.Dispose();
 
       }
 
@@ -342,7 +351,7 @@ namespace ZalraTia
             Rectangle r = this.Bounds;
             r.Offset(0, 55);
             r.Intersect(Bounds);
-            screenRenderInfo.ScrGraphics.Clip = new Region(r);
+            screenRenderInfo.ScrGraphics.SetClip(r);
 
             // Only the first bubble under the point is burst, because of the break.
             foreach (Bubble b in this.Bubbles)
@@ -379,7 +388,7 @@ namespace ZalraTia
                }
             }
             // The clip goes back to the whole control for later drawing.
-            screenRenderInfo.ScrGraphics.Clip = new Region(Bounds);
+            screenRenderInfo.ScrGraphics.SetClip(Bounds);
 
          }
          catch
@@ -659,7 +668,7 @@ namespace ZalraTia
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
                sf.Alignment = StringAlignment.Near;
-               sf.FormatFlags |= StringFormatFlags.NoWrap;
+               sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 100 + 50, Bounds.Width, 160);
                r.Inflate(-15, 0);
                text = m1;
@@ -710,7 +719,7 @@ namespace ZalraTia
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
                sf.Alignment = StringAlignment.Near;
-               sf.FormatFlags |= StringFormatFlags.NoWrap;
+               sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 70 + 50, Bounds.Width, 160);
                r.Inflate(-15, 0);
                text = m1;
@@ -758,7 +767,7 @@ namespace ZalraTia
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
                sf.Alignment = StringAlignment.Near;
-               sf.FormatFlags |= StringFormatFlags.NoWrap;
+               sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 50, Bounds.Width, 60);
                r.Inflate(-15, 0);
                text = m1;
@@ -812,7 +821,7 @@ namespace ZalraTia
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
                sf.Alignment = StringAlignment.Near;
-               sf.FormatFlags |= StringFormatFlags.NoWrap;
+               sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 50, Bounds.Width, 60);
                r.Inflate(-15, 0);
                text = m1;
@@ -848,10 +857,14 @@ namespace ZalraTia
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                DarwText("Thanks for playing", font_t10r, Color.White, r, sf);
+               foreach (Font f in new[] { font_link_b1, font_support_b1, font_support_r1, font_emailLink1, font_support_r11 })
+                  f.Dispose();
                break;
             default:
                break;
          }
+         foreach (Font f in new[] { font_ver_r, font_link_b, font_support_b, font_support_r, font_emailLink, font_email })
+            f.Dispose();
       }
 
       /// <summary>
@@ -873,7 +886,7 @@ namespace ZalraTia
             case ScreenResolution.n480x640:
             case ScreenResolution.n480x800:
                newR = new Rectangle(0, 0, this.Bounds.Width, 55);
-               screenRenderInfo.ScrGraphics.Clip = new Region(newR);
+               screenRenderInfo.ScrGraphics.SetClip(newR);
                screenRenderInfo.ScrGraphics.DrawImage(barBitmap, 0, 0);
 
                this.DarwText("Hits:", font_t8r, Color.Wheat, 10, 5);
@@ -905,11 +918,11 @@ namespace ZalraTia
                   this.DarwText(News.Instance.Messages[hIndex], font_t8r, addColor, hOffset, 28);
                }
 
-               screenRenderInfo.ScrGraphics.Clip = new Region(Bounds);
+               screenRenderInfo.ScrGraphics.SetClip(Bounds);
                break;
             case ScreenResolution.n320x480:
                newR = new Rectangle(0, 0, this.Bounds.Width, 55);
-               screenRenderInfo.ScrGraphics.Clip = new Region(newR);
+               screenRenderInfo.ScrGraphics.SetClip(newR);
                screenRenderInfo.ScrGraphics.DrawImage(barBitmap, 0, 0);
                this.DarwText("Hits:", font_t8r, Color.Wheat, 10, 5);
                this.DarwText(Hits.ToString("D5"), font_t8r, Color.White, 50, 5);
@@ -935,7 +948,7 @@ namespace ZalraTia
                   this.DarwText(News.Instance.Messages[hIndex], font_t8r, addColor, hOffset, 28);
                }
 
-               screenRenderInfo.ScrGraphics.Clip = new Region(Bounds);
+               screenRenderInfo.ScrGraphics.SetClip(Bounds);
                break;
             default:
                break;
@@ -1170,7 +1183,7 @@ namespace ZalraTia
          }
 
          lf.Quality = LogFontQuality.ClearType;
-         lf.FaceName = (name + "/0");
+         lf.FaceName = (name + "\0");
          lf.Height = emSize * 2;
          lf.PitchAndFamily = LogFontPitchAndFamily.Default;
          Font fnt = new Font(name, lf.Height, style, GraphicsUnit.Pixel);

@@ -128,9 +128,9 @@ namespace PaintBubblesRelax.Tests
         }
 
         [Theory]
-        [InlineData("240x320")]
-        [InlineData("480x800")]
-        public void TimeUpEndsTheGameOnce(string size)
+        [InlineData("240x320", 66, 98)]
+        [InlineData("480x800", 190, 300)]
+        public void TimeUpEndsTheGameOnce(string size, int top, int bottom)
         {
             using (Panel field = NewField(size))
             {
@@ -146,6 +146,15 @@ namespace PaintBubblesRelax.Tests
                 Assert.False(Get<Timer>(field, "timer1").Enabled);
                 Assert.False(Get<Timer>(field, "timer2").Enabled);
                 Assert.Equal(0, Get<int>(field, "Hits"));
+
+                // The feedback sentence wraps: its box shows text below the first line.
+                Bitmap buffer = Get<ScreenRenderInfo>(field, "screenRenderInfo").ScrBuffer;
+                int background = buffer.GetPixel(5, bottom).ToArgb();
+                bool wrapped = false;
+                for (int y = top; y <= bottom; y++)
+                    for (int x = 15; x < field.Width - 15; x++)
+                        wrapped |= buffer.GetPixel(x, y).ToArgb() != background;
+                Assert.True(wrapped);
             }
         }
 
@@ -156,8 +165,12 @@ namespace PaintBubblesRelax.Tests
         {
             using (Panel field = NewField(size))
             {
+                int raised = 0;
+                field.GetType().GetEvent("GameOver").AddEventHandler(field, new EventHandler((s, e) => raised++));
                 var bubbles = Get<List<Bubble>>(field, "Bubbles");
                 Tap(field, bubbles[0].Location);
+                Set(field, "start", DateTime.Now.AddMinutes(-5));
+                Tick(field);
 
                 Call(field, "Reset");
 
@@ -167,6 +180,12 @@ namespace PaintBubblesRelax.Tests
                 Assert.All(bubbles, b => Assert.True(b.IsVisible));
                 Assert.Equal(bubbles.Count, Get<int>(field, "MaxBubblesOnLevel"));
                 Assert.Equal(10000, Get<int>(field, "T1"));
+
+                // A reset after game over plays again: the clock starts anew and taps count.
+                Tick(field);
+                Tap(field, bubbles[0].Location);
+                Assert.Equal(1, raised);
+                Assert.Equal(1, Get<int>(field, "Hits"));
             }
         }
 
