@@ -672,38 +672,38 @@ namespace ZalraTia
             {
                 var rt2 = new Rectangle(10, 10, Bounds.Width - 10, 48);
                 var sf = new StringFormat { LineAlignment = StringAlignment.Center, Alignment = StringAlignment.Center, FormatFlags = StringFormatFlags.NoWrap };
-                DarwText("Paint Relax Lite 1.1", font_t12r, Color.White, rt2, sf);
+                DrawText("Paint Relax Lite 1.1", font_t12r, Color.White, rt2, sf);
 
 
                 sf = new StringFormat { LineAlignment = StringAlignment.Near, Alignment = StringAlignment.Near, FormatFlags = 0 };
                 var rt = new Rectangle(Bounds.X, Bounds.Y + (50), Bounds.Width, 160);
                 rt.Inflate(-15, 0);
-                DarwText(s1, boldFont1_s, Color.White, rt, sf);
+                DrawText(s1, boldFont1_s, Color.White, rt, sf);
 
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
                 sf.FormatFlags = 0;
                 rt = new Rectangle(Bounds.X, Bounds.Y + (50) + (50), Bounds.Width, 30);
                 rt.Inflate(-15, 0);
-                DarwText(s2, linkFont_s, Color.Gold, rt, sf);
+                DrawText(s2, linkFont_s, Color.Gold, rt, sf);
 
                 sf = new StringFormat { LineAlignment = StringAlignment.Near, Alignment = StringAlignment.Near, FormatFlags = StringFormatFlags.NoWrap };
                 rt = new Rectangle(Bounds.X, Bounds.Y + (50) + (50) + 30, Bounds.Width, 30);
                 rt.Inflate(-15, 0);
-                DarwText(s3, mailFont_s, Color.White, rt, sf);
+                DrawText(s3, mailFont_s, Color.White, rt, sf);
 
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
                 sf.FormatFlags = 0;
                 rt = new Rectangle(Bounds.X, Bounds.Y + (50) + (50) + 30 + 20, Bounds.Width, 30);
                 rt.Inflate(-15, 0);
-                DarwText(s4, link1Font_s, Color.Gold, rt, sf);
+                DrawText(s4, link1Font_s, Color.Gold, rt, sf);
 
                 rt = new Rectangle(Bounds.X, Bounds.Y + 250, Bounds.Width, 40);
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
                 sf.FormatFlags = 0;
-                DarwText("Thanks for playing", font_t12r, Color.White, rt, sf);
+                DrawText("Thanks for playing", font_t12r, Color.White, rt, sf);
 
             }
             else
@@ -718,38 +718,38 @@ namespace ZalraTia
                 boldFont1_s = new Font("tahoma", 6, FontStyle.Regular);
                 var rt2 = new Rectangle(0, 5, 320, 48);
                 var sf = new StringFormat { LineAlignment = StringAlignment.Center, Alignment = StringAlignment.Center, FormatFlags = StringFormatFlags.NoWrap };
-                DarwText("Paint Relax Lite 1.1", font_t10r, Color.White, rt2, sf);
+                DrawText("Paint Relax Lite 1.1", font_t10r, Color.White, rt2, sf);
 
 
                 sf = new StringFormat { LineAlignment = StringAlignment.Near, Alignment = StringAlignment.Near, FormatFlags = 0 };
                 var rt = new Rectangle(Bounds.X, Bounds.Y + (50), Bounds.Width, 60);
                 rt.Inflate(-15, 0);
-                DarwText(s1, boldFont1_s, Color.White, rt, sf);
+                DrawText(s1, boldFont1_s, Color.White, rt, sf);
 
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
                 sf.FormatFlags = 0;
                 rt = new Rectangle(Bounds.X, Bounds.Y + (50) + (90), Bounds.Width, 20);
                 rt.Inflate(-15, 0);
-                DarwText(s2, linkFont_s, Color.Gold, rt, sf);
+                DrawText(s2, linkFont_s, Color.Gold, rt, sf);
 
                 sf = new StringFormat { LineAlignment = StringAlignment.Near, Alignment = StringAlignment.Near, FormatFlags = StringFormatFlags.NoWrap };
                 rt = new Rectangle(Bounds.X, Bounds.Y + (50) + (90) + (40), Bounds.Width, 20);
                 rt.Inflate(-15, 0);
-                DarwText(s3, mailFont_s, Color.White, rt, sf);
+                DrawText(s3, mailFont_s, Color.White, rt, sf);
 
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
                 sf.FormatFlags = 0;
                 rt = new Rectangle(Bounds.X, Bounds.Y + (50) + (90) + (40) + (40), Bounds.Width, 30);
                 rt.Inflate(-15, 0);
-                DarwText(s4, link1Font_s, Color.Gold, rt, sf);
+                DrawText(s4, link1Font_s, Color.Gold, rt, sf);
 
                 rt = new Rectangle(Bounds.X, Bounds.Y + 250, Bounds.Width, 40);
                 sf.LineAlignment = StringAlignment.Center;
                 sf.Alignment = StringAlignment.Center;
                 sf.FormatFlags = 0;
-                DarwText("Thanks for playing", font_t10r, Color.White, rt, sf);
+                DrawText("Thanks for playing", font_t10r, Color.White, rt, sf);
             }
             foreach (var f in new[] { regularFont_s, linkFont_s, boldFont_s, mailFont_s, link1Font_s, boldFont1_s })
                 f.Dispose();
@@ -770,16 +770,16 @@ namespace ZalraTia
             rs = new Rectangle(0, 0, Bounds.Width, 23);
             screenRenderInfo.ScrGraphics.SetClip(rs);
             screenRenderInfo.ScrGraphics.DrawImage(barBitmap, 0, 0);
-            DarwText("Hits:", font_t8r, Color.Wheat, 5, 4);
+            DrawText("Hits:", font_t8r, Color.Wheat, 5, 4);
             // D7 pads the count to seven digits, so 42 shows as 0000042.
-            DarwText(Hits.ToString("D7"), font_t8r, Color.White, 30, 4);
-            DarwText("Bubbles left:", font_t8r, Color.Wheat, 80, 4);
-            DarwText(MaxBubblesOnLevel.ToString(), font_t8r, Color.White, 145, 4);
-            DarwText("Time:", font_t8r, Color.Wheat, 160, 4);
+            DrawText(Hits.ToString("D7"), font_t8r, Color.White, 30, 4);
+            DrawText("Bubbles left:", font_t8r, Color.Wheat, 80, 4);
+            DrawText(MaxBubblesOnLevel.ToString(), font_t8r, Color.White, 145, 4);
+            DrawText("Time:", font_t8r, Color.Wheat, 160, 4);
             if (dt.Ticks > 0)
-                DarwText(String.Format("{0:D2}:{1:D2}:{2:D2}", dt.Hours, dt.Minutes, dt.Seconds), font_t8r, Color.White, 195, 4);
+                DrawText(String.Format("{0:D2}:{1:D2}:{2:D2}", dt.Hours, dt.Minutes, dt.Seconds), font_t8r, Color.White, 195, 4);
             else
-                DarwText("00:00:00", font_t8r, Color.White, 195, 4);
+                DrawText("00:00:00", font_t8r, Color.White, 195, 4);
             screenRenderInfo.ScrGraphics.SetClip(Bounds);
 
             sw.Stop();
@@ -871,7 +871,7 @@ namespace ZalraTia
         /// Null or empty text is skipped, and drawing errors are swallowed. The other overloads
         /// behave the same way.
         /// </summary>
-        public void DarwText(string str, Font font, Color clr, int x, int y)
+        public void DrawText(string str, Font font, Color clr, int x, int y)
         {
             try
             {
@@ -887,7 +887,7 @@ namespace ZalraTia
             {
             }
         }
-        public void DarwText(string str, Font font, Color clr, Rectangle r, StringFormat sf)
+        public void DrawText(string str, Font font, Color clr, Rectangle r, StringFormat sf)
         {
             try
             {
@@ -903,7 +903,7 @@ namespace ZalraTia
         }
 
 
-        public void DarwText(string str, Font font, Color clr, int x, int y, StringFormat sf)
+        public void DrawText(string str, Font font, Color clr, int x, int y, StringFormat sf)
         {
             try
             {

@@ -663,7 +663,7 @@ namespace ZalraTia
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags |= StringFormatFlags.NoWrap;
-               this.DarwText("Paint Relax Lite 1.1", font_t12r, Color.White, r, sf);
+               this.DrawText("Paint Relax Lite 1.1", font_t12r, Color.White, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -672,7 +672,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 100 + 50, Bounds.Width, 160);
                r.Inflate(-15, 0);
                text = m1;
-               DarwText(text, font_support_r, Color.White, r, sf);
+               DrawText(text, font_support_r, Color.White, r, sf);
 
                // sf is reused for the next block, so alignment and NoWrap are set again
                // explicitly.
@@ -682,7 +682,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 100 + 50 + 160 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
                text = m2;
-               DarwText(text, font_link_b, Color.Gold, r, sf);
+               DrawText(text, font_link_b, Color.Gold, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -691,7 +691,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 100 + 50 + 160 + 20 + 30 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
                text = m3;
-               DarwText(text, font_email, Color.White, r, sf);
+               DrawText(text, font_email, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
@@ -699,13 +699,13 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 100 + 50 + 160 + 20 + 30 + 20 + 30 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
                text = m4;
-               DarwText(text, font_emailLink, Color.Gold, r, sf);
+               DrawText(text, font_emailLink, Color.Gold, r, sf);
 
                r = new Rectangle(Bounds.X, Bounds.Y + 500, Bounds.Width, 40);
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
-               DarwText("Thanks for playing", font_t12r, Color.White, r, sf);
+               DrawText("Thanks for playing", font_t12r, Color.White, r, sf);
                break;
             case ScreenResolution.n480x640:
 
@@ -714,7 +714,7 @@ namespace ZalraTia
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags |= StringFormatFlags.NoWrap;
-               this.DarwText("Paint Relax Lite 1.1", font_t12r, Color.White, r, sf);
+               this.DrawText("Paint Relax Lite 1.1", font_t12r, Color.White, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -723,7 +723,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 70 + 50, Bounds.Width, 160);
                r.Inflate(-15, 0);
                text = m1;
-               DarwText(text, font_support_r, Color.White, r, sf);
+               DrawText(text, font_support_r, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
@@ -731,7 +731,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 70 + 50 + 160 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
                text = m2;
-               DarwText(text, font_link_b, Color.Gold, r, sf);
+               DrawText(text, font_link_b, Color.Gold, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -740,7 +740,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 70 + 50 + 160 + 20 + 30 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
                text = m3;
-               DarwText(text, font_email, Color.White, r, sf);
+               DrawText(text, font_email, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
@@ -748,13 +748,13 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 70 + 50 + 160 + 20 + 30 + 20 + 30 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
                text = m4;
-               DarwText(text, font_emailLink, Color.Gold, r, sf);
+               DrawText(text, font_emailLink, Color.Gold, r, sf);
 
                r = new Rectangle(Bounds.X, Bounds.Y + 450, Bounds.Width, 40);
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
-               DarwText("Thanks for playing", font_t12r, Color.White, r, sf);
+               DrawText("Thanks for playing", font_t12r, Color.White, r, sf);
                break;
             case ScreenResolution.n480x480:
                r = new Rectangle(0, 5, 475, 48);
@@ -762,7 +762,7 @@ namespace ZalraTia
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags |= StringFormatFlags.NoWrap;
-               this.DarwText("Paint Relax Lite 1.1", font_t10r, Color.White, r, sf);
+               this.DrawText("Paint Relax Lite 1.1", font_t10r, Color.White, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -771,7 +771,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 50, Bounds.Width, 60);
                r.Inflate(-15, 0);
                text = m1;
-               DarwText(text, font_support_r, Color.White, r, sf);
+               DrawText(text, font_support_r, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
@@ -779,7 +779,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 100, Bounds.Width, 40);
                r.Inflate(-15, 0);
                text = m2;
-               DarwText(text, font_link_b, Color.Gold, r, sf);
+               DrawText(text, font_link_b, Color.Gold, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -788,7 +788,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 100 + 40, Bounds.Width, 40);
                r.Inflate(-15, 0);
                text = m3;
-               DarwText(text, font_email, Color.White, r, sf);
+               DrawText(text, font_email, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
@@ -796,13 +796,13 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 100 + 40 + 40, Bounds.Width, 40);
                r.Inflate(-15, 0);
                text = m4;
-               DarwText(text, font_emailLink, Color.Gold, r, sf);
+               DrawText(text, font_emailLink, Color.Gold, r, sf);
 
                r = new Rectangle(Bounds.X, Bounds.Y + 350, Bounds.Width, 40);
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
-               DarwText("Thanks for playing", font_t10r, Color.White, r, sf);
+               DrawText("Thanks for playing", font_t10r, Color.White, r, sf);
                break;
             case ScreenResolution.n320x480:
                Font font_link_b1 = new Font("tahoma", 6, FontStyle.Underline);
@@ -816,7 +816,7 @@ namespace ZalraTia
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags |= StringFormatFlags.NoWrap;
-               this.DarwText("Paint Relax Lite 1.1", font_t10r, Color.White, r, sf);
+               this.DrawText("Paint Relax Lite 1.1", font_t10r, Color.White, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -825,7 +825,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 50, Bounds.Width, 60);
                r.Inflate(-15, 0);
                text = m1;
-               DarwText(text, font_support_r11, Color.White, r, sf);
+               DrawText(text, font_support_r11, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
@@ -833,7 +833,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 90, Bounds.Width, 20);
                r.Inflate(-15, 0);
                text = m2;
-               DarwText(text, font_link_b1, Color.Gold, r, sf);
+               DrawText(text, font_link_b1, Color.Gold, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -842,7 +842,7 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 90 + 40, Bounds.Width, 20);
                r.Inflate(-15, 0);
                text = m3;
-               DarwText(text, font_support_b1, Color.White, r, sf);
+               DrawText(text, font_support_b1, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
@@ -850,13 +850,13 @@ namespace ZalraTia
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 90 + 40 + 40, Bounds.Width, 30);
                r.Inflate(-15, 0);
                text = m4;
-               DarwText(text, font_emailLink1, Color.Gold, r, sf);
+               DrawText(text, font_emailLink1, Color.Gold, r, sf);
 
                r = new Rectangle(Bounds.X, Bounds.Y + 350, Bounds.Width, 40);
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
-               DarwText("Thanks for playing", font_t10r, Color.White, r, sf);
+               DrawText("Thanks for playing", font_t10r, Color.White, r, sf);
                foreach (Font f in new[] { font_link_b1, font_support_b1, font_support_r1, font_emailLink1, font_support_r11 })
                   f.Dispose();
                break;
@@ -889,25 +889,25 @@ namespace ZalraTia
                screenRenderInfo.ScrGraphics.SetClip(newR);
                screenRenderInfo.ScrGraphics.DrawImage(barBitmap, 0, 0);
 
-               this.DarwText("Hits:", font_t8r, Color.Wheat, 10, 5);
+               this.DrawText("Hits:", font_t8r, Color.Wheat, 10, 5);
                // D7 pads with zeros, so 42 shows as "0000042".
-               this.DarwText(Hits.ToString("D7"), font_t8r, Color.White, 55, 5);
+               this.DrawText(Hits.ToString("D7"), font_t8r, Color.White, 55, 5);
 
-               this.DarwText("Bubbles left: ", font_t8r, Color.Wheat, 145, 5);
-               this.DarwText(MaxBubblesOnLevel.ToString(), font_t8r, Color.White, 245, 5);
+               this.DrawText("Bubbles left: ", font_t8r, Color.Wheat, 145, 5);
+               this.DrawText(MaxBubblesOnLevel.ToString(), font_t8r, Color.White, 245, 5);
 
-               this.DarwText("Time left: ", font_t8r, Color.Wheat, 320, 5);
+               this.DrawText("Time left: ", font_t8r, Color.Wheat, 320, 5);
 
                // A negative remaining time shows as 00:00:00 instead of a negative clock. For
                // example, 1:30 left shows as "00:01:30".
                if (ts.Ticks > 0)
                {
-                  this.DarwText(string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds),
+                  this.DrawText(string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds),
                         font_t8r, Color.White, 400, 5);
                }
                else
                {
-                  this.DarwText("00:00:00",
+                  this.DrawText("00:00:00",
                      font_t8r, Color.White, 400, 5);
                }
 
@@ -915,7 +915,7 @@ namespace ZalraTia
                // line when there are no messages.
                if (News.Instance.Messages.Count > 0)
                {
-                  this.DarwText(News.Instance.Messages[hIndex], font_t8r, addColor, hOffset, 28);
+                  this.DrawText(News.Instance.Messages[hIndex], font_t8r, addColor, hOffset, 28);
                }
 
                screenRenderInfo.ScrGraphics.SetClip(Bounds);
@@ -924,28 +924,28 @@ namespace ZalraTia
                newR = new Rectangle(0, 0, this.Bounds.Width, 55);
                screenRenderInfo.ScrGraphics.SetClip(newR);
                screenRenderInfo.ScrGraphics.DrawImage(barBitmap, 0, 0);
-               this.DarwText("Hits:", font_t8r, Color.Wheat, 10, 5);
-               this.DarwText(Hits.ToString("D5"), font_t8r, Color.White, 50, 5);
+               this.DrawText("Hits:", font_t8r, Color.Wheat, 10, 5);
+               this.DrawText(Hits.ToString("D5"), font_t8r, Color.White, 50, 5);
 
-               this.DarwText("Visible:", font_t8r, Color.Wheat, 105, 5);
-               this.DarwText(MaxBubblesOnLevel.ToString(), font_t8r, Color.White, 160, 5);
+               this.DrawText("Visible:", font_t8r, Color.Wheat, 105, 5);
+               this.DrawText(MaxBubblesOnLevel.ToString(), font_t8r, Color.White, 160, 5);
 
-               this.DarwText("Left:", font_t8r, Color.Wheat, 185, 5);
+               this.DrawText("Left:", font_t8r, Color.Wheat, 185, 5);
 
                if (ts.Ticks > 0)
                {
-                  this.DarwText(string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds),
+                  this.DrawText(string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds),
                         font_t8r, Color.White, 250, 5);
                }
                else
                {
-                  this.DarwText("00:00:00",
+                  this.DrawText("00:00:00",
                      font_t8r, Color.White, 250, 5);
                }
 
                if (News.Instance.Messages.Count > 0)
                {
-                  this.DarwText(News.Instance.Messages[hIndex], font_t8r, addColor, hOffset, 28);
+                  this.DrawText(News.Instance.Messages[hIndex], font_t8r, addColor, hOffset, 28);
                }
 
                screenRenderInfo.ScrGraphics.SetClip(Bounds);
@@ -1041,7 +1041,7 @@ namespace ZalraTia
       /// <summary>
       /// Null or empty text draws nothing, and drawing errors are swallowed.
       /// </summary>
-      public void DarwText(string str, Font font, Color clr, int x, int y)
+      public void DrawText(string str, Font font, Color clr, int x, int y)
       {
 
          try
@@ -1061,7 +1061,7 @@ namespace ZalraTia
 
       }
 
-      public void DarwText(string str, Font font, Color clr, Rectangle r, StringFormat sf)
+      public void DrawText(string str, Font font, Color clr, Rectangle r, StringFormat sf)
       {
          try
          {
@@ -1076,7 +1076,7 @@ namespace ZalraTia
          catch { }
       }
 
-      public void DarwText(string str, Font font, Color clr, int x, int y, StringFormat sf)
+      public void DrawText(string str, Font font, Color clr, int x, int y, StringFormat sf)
       {
          try
          {
