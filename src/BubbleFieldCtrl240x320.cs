@@ -146,9 +146,9 @@ namespace ZalraTia
                 Rectangle screenRect = Screen.PrimaryScreen.Bounds;
                 // A landscape screen 240 pixels high is switched back to portrait, because the bar
                 // and grid are laid out for a 240-pixel width.
-                if (screenRect.Width > Screen.PrimaryScreen.Bounds.Height)
+                if (screenRect.Width > screenRect.Height)
                 {
-                    if (Screen.PrimaryScreen.Bounds.Height == 240)
+                    if (screenRect.Height == 240)
                     {
                         try
                         {
@@ -266,7 +266,7 @@ namespace ZalraTia
             timer2.Enabled = false;
 
 
-            Size newScreenSize = new Size(Screen.PrimaryScreen.Bounds.Width, Screen.PrimaryScreen.Bounds.Height);
+            Size newScreenSize = Screen.PrimaryScreen.Bounds.Size;
             screenRenderInfo = new ScreenRenderInfo(newScreenSize.Width, newScreenSize.Height);
 
             barBitmap = new Bitmap(newScreenSize.Width, 23, PixelFormat.Format32bppRgb);
@@ -630,12 +630,10 @@ namespace ZalraTia
         /// </summary>
         protected void RenderBackground()
         {
-            Stopwatch sw;
-            sw = new Stopwatch();
+            Stopwatch sw = new Stopwatch();
             sw.Start();
             DrawImage("bg2.png", 0, 0, new Size(Bounds.Width, Bounds.Height));
-            Graphics gr;
-            gr = Graphics.FromImage(barBitmap);
+            Graphics gr = Graphics.FromImage(barBitmap);
             gr.DrawImage(screenRenderInfo.ScrBuffer, 0, 0);
             IntPtr hdc = gr.GetHdc();
             ImageClass.DrawImage("bar.png", hdc, 0, 0, new Size(240, 23));
@@ -761,13 +759,10 @@ namespace ZalraTia
         /// </summary>
         protected void RenderBar()
         {
-            var rnd = new Random();
             var sw = new Stopwatch();
             sw.Start();
-            Rectangle rs;
-            TimeSpan dt = (start.AddMinutes(gameTime) - DateTime.Now);
-            var res = Options.Instance.ScreenResolution;
-            rs = new Rectangle(0, 0, Bounds.Width, 23);
+            TimeSpan dt = start.AddMinutes(gameTime) - DateTime.Now;
+            Rectangle rs = new Rectangle(0, 0, Bounds.Width, 23);
             screenRenderInfo.ScrGraphics.SetClip(rs);
             screenRenderInfo.ScrGraphics.DrawImage(barBitmap, 0, 0);
             DrawText("Hits:", font_t8r, Color.Wheat, 5, 4);
@@ -1008,9 +1003,7 @@ namespace ZalraTia
             lf.Height = emSize * 2;
             lf.PitchAndFamily = LogFontPitchAndFamily.Default;
 
-            Font font = Font.FromLogFont(lf);
-
-            return font;
+            return Font.FromLogFont(lf);
 
         }
 

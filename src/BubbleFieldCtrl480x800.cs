@@ -148,10 +148,7 @@ namespace ZalraTia
          timer2.Tick += new EventHandler(timer2_Tick);
          timer2.Enabled = false;
 
-         Size res;
-
-         Rectangle r1 = Screen.PrimaryScreen.Bounds;
-         res = new Size(r1.Width, Screen.PrimaryScreen.Bounds.Height);
+         Size res = Screen.PrimaryScreen.Bounds.Size;
          screenRenderInfo = new ScreenRenderInfo(res.Width, res.Height);
 
          // barBitmap is 55 pixels high, the bar height used for every clip and offset in this
@@ -186,9 +183,9 @@ namespace ZalraTia
             Rectangle r = Screen.PrimaryScreen.Bounds;
             // With a landscape screen whose height is 480, the device is put back to Angle0. A
             // failure to change the orientation is ignored so the tick still runs.
-            if (r.Width > Screen.PrimaryScreen.Bounds.Height)
+            if (r.Width > r.Height)
             {
-               if (Screen.PrimaryScreen.Bounds.Height == 480)
+               if (r.Height == 480)
                {
                   try
                   {
@@ -241,8 +238,7 @@ namespace ZalraTia
 
                      // Values 0 to 6 are cast directly to BubbleColor, so every reappearing bubble
                      // gets a fresh colour.
-                     int result = rnd.Next(0, 7);
-                     b.BubbleColor = (BubbleColor)result;
+                     b.BubbleColor = (BubbleColor)rnd.Next(0, 7);
 
                      // Clearing the splash list makes the bubble reappear without the paint drawn
                      // over it before.
@@ -553,7 +549,7 @@ namespace ZalraTia
 
          for (int i = 0; i < Bubbles.Count; i++)
          {
-            Bubble b = Bubbles[i] as Bubble;
+            Bubble b = Bubbles[i];
             RenderBubble(b);
          }
          screenRenderInfo.ScrGraphics.Clip = new Region(Bounds);
@@ -651,7 +647,6 @@ namespace ZalraTia
          string m3 = "For support email us at:";
          string m4 = "support@zalratia.com";
 
-         string text;
          Rectangle r;
          StringFormat sf;
 
@@ -671,8 +666,7 @@ namespace ZalraTia
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 100 + 50, Bounds.Width, 160);
                r.Inflate(-15, 0);
-               text = m1;
-               DrawText(text, font_support_r, Color.White, r, sf);
+               DrawText(m1, font_support_r, Color.White, r, sf);
 
                // sf is reused for the next block, so alignment and NoWrap are set again
                // explicitly.
@@ -681,8 +675,7 @@ namespace ZalraTia
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 100 + 50 + 160 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
-               text = m2;
-               DrawText(text, font_link_b, Color.Gold, r, sf);
+               DrawText(m2, font_link_b, Color.Gold, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -690,16 +683,14 @@ namespace ZalraTia
                sf.FormatFlags |= StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 100 + 50 + 160 + 20 + 30 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
-               text = m3;
-               DrawText(text, font_email, Color.White, r, sf);
+               DrawText(m3, font_email, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 100 + 50 + 160 + 20 + 30 + 20 + 30 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
-               text = m4;
-               DrawText(text, font_emailLink, Color.Gold, r, sf);
+               DrawText(m4, font_emailLink, Color.Gold, r, sf);
 
                r = new Rectangle(Bounds.X, Bounds.Y + 500, Bounds.Width, 40);
                sf.LineAlignment = StringAlignment.Center;
@@ -722,16 +713,14 @@ namespace ZalraTia
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 70 + 50, Bounds.Width, 160);
                r.Inflate(-15, 0);
-               text = m1;
-               DrawText(text, font_support_r, Color.White, r, sf);
+               DrawText(m1, font_support_r, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 70 + 50 + 160 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
-               text = m2;
-               DrawText(text, font_link_b, Color.Gold, r, sf);
+               DrawText(m2, font_link_b, Color.Gold, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -739,16 +728,14 @@ namespace ZalraTia
                sf.FormatFlags |= StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 70 + 50 + 160 + 20 + 30 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
-               text = m3;
-               DrawText(text, font_email, Color.White, r, sf);
+               DrawText(m3, font_email, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 70 + 50 + 160 + 20 + 30 + 20 + 30 + 20, Bounds.Width, 30);
                r.Inflate(-15, 0);
-               text = m4;
-               DrawText(text, font_emailLink, Color.Gold, r, sf);
+               DrawText(m4, font_emailLink, Color.Gold, r, sf);
 
                r = new Rectangle(Bounds.X, Bounds.Y + 450, Bounds.Width, 40);
                sf.LineAlignment = StringAlignment.Center;
@@ -770,16 +757,14 @@ namespace ZalraTia
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 50, Bounds.Width, 60);
                r.Inflate(-15, 0);
-               text = m1;
-               DrawText(text, font_support_r, Color.White, r, sf);
+               DrawText(m1, font_support_r, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 100, Bounds.Width, 40);
                r.Inflate(-15, 0);
-               text = m2;
-               DrawText(text, font_link_b, Color.Gold, r, sf);
+               DrawText(m2, font_link_b, Color.Gold, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -787,16 +772,14 @@ namespace ZalraTia
                sf.FormatFlags |= StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 100 + 40, Bounds.Width, 40);
                r.Inflate(-15, 0);
-               text = m3;
-               DrawText(text, font_email, Color.White, r, sf);
+               DrawText(m3, font_email, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 100 + 40 + 40, Bounds.Width, 40);
                r.Inflate(-15, 0);
-               text = m4;
-               DrawText(text, font_emailLink, Color.Gold, r, sf);
+               DrawText(m4, font_emailLink, Color.Gold, r, sf);
 
                r = new Rectangle(Bounds.X, Bounds.Y + 350, Bounds.Width, 40);
                sf.LineAlignment = StringAlignment.Center;
@@ -824,16 +807,14 @@ namespace ZalraTia
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 50, Bounds.Width, 60);
                r.Inflate(-15, 0);
-               text = m1;
-               DrawText(text, font_support_r11, Color.White, r, sf);
+               DrawText(m1, font_support_r11, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 90, Bounds.Width, 20);
                r.Inflate(-15, 0);
-               text = m2;
-               DrawText(text, font_link_b1, Color.Gold, r, sf);
+               DrawText(m2, font_link_b1, Color.Gold, r, sf);
 
                sf = new StringFormat();
                sf.LineAlignment = StringAlignment.Near;
@@ -841,16 +822,14 @@ namespace ZalraTia
                sf.FormatFlags |= StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 90 + 40, Bounds.Width, 20);
                r.Inflate(-15, 0);
-               text = m3;
-               DrawText(text, font_support_b1, Color.White, r, sf);
+               DrawText(m3, font_support_b1, Color.White, r, sf);
 
                sf.LineAlignment = StringAlignment.Center;
                sf.Alignment = StringAlignment.Center;
                sf.FormatFlags &= ~StringFormatFlags.NoWrap;
                r = new Rectangle(Bounds.X, Bounds.Y + 50 + 90 + 40 + 40, Bounds.Width, 30);
                r.Inflate(-15, 0);
-               text = m4;
-               DrawText(text, font_emailLink1, Color.Gold, r, sf);
+               DrawText(m4, font_emailLink1, Color.Gold, r, sf);
 
                r = new Rectangle(Bounds.X, Bounds.Y + 350, Bounds.Width, 40);
                sf.LineAlignment = StringAlignment.Center;
@@ -873,7 +852,6 @@ namespace ZalraTia
       /// </summary>
       protected void RenderBar()
       {
-         Random r = new Random();
          Stopwatch sw = new Stopwatch();
          sw.Start();
 
@@ -1186,9 +1164,7 @@ namespace ZalraTia
          lf.FaceName = (name + "\0");
          lf.Height = emSize * 2;
          lf.PitchAndFamily = LogFontPitchAndFamily.Default;
-         Font fnt = new Font(name, lf.Height, style, GraphicsUnit.Pixel);
-
-         return fnt;
+         return new Font(name, lf.Height, style, GraphicsUnit.Pixel);
       }
 
    }
