@@ -110,11 +110,11 @@ namespace ZalraTia
 
         protected System.Windows.Forms.Timer timer1 = new System.Windows.Forms.Timer();
         protected System.Windows.Forms.Timer timer2 = new System.Windows.Forms.Timer();
-        private Color addColor = Color.Wheat;
+        private Color advertisementColor = Color.Wheat;
         protected Color[] AdvertisementColors = new[]{Color.Red, Color.OrangeRed, Color.Orange, Color.Gold, Color.Yellow, Color.YellowGreen, Color.Chartreuse, Color.DeepSkyBlue, Color.DarkOrchid, Color.White};
 
         /// <summary>
-        /// Every 10 seconds this advances hIndex, wrapping it to 0, and picks a new addColor.
+        /// Every 10 seconds this advances hIndex, wrapping it to 0, and picks a new advertisementColor.
         /// Next(0, Length) yields 0 to 9, so the index stays within the array. With no messages,
         /// hIndex is reset to 0 on every tick.
         /// </summary>
@@ -125,7 +125,7 @@ namespace ZalraTia
             hIndex++;
             if (hIndex >= News.Instance.Messages.Count)
                 hIndex = 0;
-            addColor = AdvertisementColors[rnd.Next(0, AdvertisementColors.Length)];
+            advertisementColor = AdvertisementColors[rnd.Next(0, AdvertisementColors.Length)];
             
         }
         
@@ -172,7 +172,7 @@ namespace ZalraTia
                 // Populate and randomly select bubbles to show
 
                 // Get invisible bubbles older than T1
-                var what = new List<Bubble>();
+                var candidates = new List<Bubble>();
                 // Only bubbles that have been hidden for longer than T1 qualify. A hit sets
                 // Created to the tap time, so with T1 = 2000 a bubble tapped at 10:00:00.0 can
                 // return on the first tick after 10:00:02.0.
@@ -181,10 +181,10 @@ namespace ZalraTia
                     if (!Bubbles[i].IsVisible)
                     {
                         if ((DateTime.Now - Bubbles[i].Created) > TimeSpan.FromMilliseconds(T1))
-                            what.Add(Bubbles[i]);
+                            candidates.Add(Bubbles[i]);
                     }
                 }
-                if (what.Count > 0)
+                if (candidates.Count > 0)
                 {
                     // One sound per tick, however many bubbles return.
                     if (Options.Instance.PlaySoundWhenBubbleAppears)
@@ -193,11 +193,11 @@ namespace ZalraTia
                     // candidate list, so no bubble is chosen twice.
                     for (int x = 0; x < 5; x++)
                     {
-                        if (what.Count > 0)
+                        if (candidates.Count > 0)
                         {
-                            int ib = rnd.Next(0, what.Count);
-                            var b = what[ib];
-                            what.Remove(b);
+                            int ib = rnd.Next(0, candidates.Count);
+                            var b = candidates[ib];
+                            candidates.Remove(b);
                             // Picks colours 0 to 6, since the upper bound is exclusive. These are
                             // the seven values handled in RenderBubble.
                             b.BubbleColor = (BubbleColor)rnd.Next(0, 7);

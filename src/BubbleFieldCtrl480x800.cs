@@ -102,7 +102,7 @@ namespace ZalraTia
       protected System.Windows.Forms.Timer timer2 = new System.Windows.Forms.Timer();
 
       DateTime lastUpdate = DateTime.Now;
-      private Color addColor = Color.Wheat;
+      private Color advertisementColor = Color.Wheat;
 
       /// <summary>
       /// The news line takes a new colour from this list every 10 seconds.
@@ -172,7 +172,7 @@ namespace ZalraTia
             hIndex = 0;
          }
 
-         addColor = AdvertisementColors[rnd.Next(0, AdvertisementColors.Length)];
+         advertisementColor = AdvertisementColors[rnd.Next(0, AdvertisementColors.Length)];
       }
 
       private void timer1_Tick(object sender, EventArgs e)
@@ -893,7 +893,7 @@ namespace ZalraTia
                // line when there are no messages.
                if (News.Instance.Messages.Count > 0)
                {
-                  this.DrawText(News.Instance.Messages[hIndex], font_t8r, addColor, hOffset, 28);
+                  this.DrawText(News.Instance.Messages[hIndex], font_t8r, advertisementColor, hOffset, 28);
                }
 
                screenRenderInfo.ScrGraphics.SetClip(Bounds);
@@ -923,7 +923,7 @@ namespace ZalraTia
 
                if (News.Instance.Messages.Count > 0)
                {
-                  this.DrawText(News.Instance.Messages[hIndex], font_t8r, addColor, hOffset, 28);
+                  this.DrawText(News.Instance.Messages[hIndex], font_t8r, advertisementColor, hOffset, 28);
                }
 
                screenRenderInfo.ScrGraphics.SetClip(Bounds);
