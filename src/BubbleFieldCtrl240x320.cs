@@ -929,8 +929,8 @@ namespace ZalraTia
 
 
         /// <summary>
-        /// On 320x320, each font is created 3 points smaller under the same name, so font_t12r is 9
-        /// points there.
+        /// On 320x320, each font is created smaller under the same name: font_t12r and font_t12b
+        /// by 3 points, so they are 9 points there, and the others by 2.
         /// </summary>
         private void CreateFonts()
         {
