@@ -114,9 +114,9 @@ namespace ZalraTia
         protected Color[] AdvertisementColors = new[]{Color.Red, Color.OrangeRed, Color.Orange, Color.Gold, Color.Yellow, Color.YellowGreen, Color.Chartreuse, Color.DeepSkyBlue, Color.DarkOrchid, Color.White};
 
         /// <summary>
-        /// Every 10 seconds this advances hIndex, wrapping it to 0, and picks a new advertisementColor.
-        /// Next(0, Length) yields 0 to 9, so the index stays within the array. With no messages,
-        /// hIndex is reset to 0 on every tick.
+        /// Every 10 seconds this advances hIndex, wrapping it to 0, and picks a new
+        /// advertisementColor. Next(0, Length) yields 0 to 9, so the index stays within the array.
+        /// With no messages, hIndex is reset to 0 on every tick.
         /// </summary>
         private void timer2_Tick(object sender, EventArgs e)
         {
